@@ -289,7 +289,7 @@ namespace MapEditor
 			MapGrid.Clear();
 			int i = 0;
 			int RowWidth = 0;
-			CurrentHeight = 1;
+			CurrentHeight = 0;
 			CurrentWidth = 1;
 			while( i < xmlData.Length )
 			{
