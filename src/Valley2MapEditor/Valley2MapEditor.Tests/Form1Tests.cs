@@ -159,7 +159,8 @@ namespace MapEditor.Tests
 			for ( int Row = 0; Row < 3; ++Row )
 				Click( MouseButtons.Left, 2, Row );
 			Select( 'F' );
-			Click( MouseButtons.Right, 0, 1 );
+			Find< RadioButton >( "rbSize2" ).Checked = true;
+			Click( MouseButtons.Right, 1, 1 );
 			Assert.Equal( "FFW..FFW..FFW..", new string( form.MapGrid.Select( Data => Data.Char ).ToArray() ) );
 			Select( 'C' );
 			Find< RadioButton >( "rbSizeFill" ).Checked = true;

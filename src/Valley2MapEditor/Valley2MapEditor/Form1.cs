@@ -677,7 +677,7 @@ namespace MapEditor
 
 		private void pnlContent_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			if ( e.Button == MouseButtons.Middle )
+			if ( e.Button != MouseButtons.Left )
 				return;
 			IsPanelContentMouseDown = false;
 			UpdateMapGrid( e.X, e.Y, false, true );
