@@ -64,6 +64,11 @@ namespace MapEditor.Tests
 			return form.MapGrid[ Row * form.CurrentWidth + Col ].Char;
 		}
 
+		private string Map()
+		{
+			return new string( form.MapGrid.Select( Data => Data.Char ).ToArray() );
+		}
+
 		private int Count( char c )
 		{
 			return form.MapGrid.Count( Data => Data.Char == c );
@@ -161,11 +166,11 @@ namespace MapEditor.Tests
 			Select( 'F' );
 			Find< RadioButton >( "rbSize2" ).Checked = true;
 			Click( MouseButtons.Right, 1, 1 );
-			Assert.Equal( "FFW..FFW..FFW..", new string( form.MapGrid.Select( Data => Data.Char ).ToArray() ) );
+			Assert.Equal( "FFW..FFW..FFW..", Map() );
 			Select( 'C' );
 			Find< RadioButton >( "rbSizeFill" ).Checked = true;
 			Click( MouseButtons.Left, 4, 2 );
-			Assert.Equal( "FFWCCFFWCCFFWCC", new string( form.MapGrid.Select( Data => Data.Char ).ToArray() ) );
+			Assert.Equal( "FFWCCFFWCCFFWCC", Map() );
 		}
 
 		[Fact]
@@ -215,7 +220,7 @@ namespace MapEditor.Tests
 		{
 			Clipboard.SetText( "WWW\nFCF\n@Q?\n" );
 			Press( "btnImportData" );
-			Assert.Equal( "WWWFCF@.?", new string( form.MapGrid.Select( Data => Data.Char ).ToArray() ) );
+			Assert.Equal( "WWWFCF@.?", Map() );
 			Assert.Equal( 3, form.CurrentWidth );
 			Assert.Equal( 3, form.CurrentHeight );
 			Assert.Equal( 3m, Find< NumericUpDown >( "numWidth" ).Value );
