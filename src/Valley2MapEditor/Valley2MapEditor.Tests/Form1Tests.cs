@@ -211,7 +211,7 @@ namespace MapEditor.Tests
 			Click( MouseButtons.Left, 5, 4 );
 			Press( "btnExportData" );
 			string Expected = "F.." + Environment.NewLine + "..." + Environment.NewLine + "..W" + Environment.NewLine;
-			Assert.Equal( Expected, Find< TextBox >( "txtXML" ).Text );
+			Assert.Equal( Expected, Find< TextBox >( "txtMapText" ).Text );
 			Assert.Equal( Expected, Clipboard.GetText() );
 		}
 

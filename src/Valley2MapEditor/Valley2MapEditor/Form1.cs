@@ -48,7 +48,7 @@ namespace MapEditor
 		private int lastDragY = 0;
 		private int accumulatedDragX = 0;
 		private int accumulatedDragY = 0;
-		private string InternalSavedXml = "";
+		private string InternalSavedMapText = "";
 
 		#endregion
 		
@@ -150,12 +150,12 @@ namespace MapEditor
 
 		public void UpdateDisplays()
 		{
-			txtXML.Text = "";
+			txtMapText.Text = "";
 			pnlContent.AutoScrollMinSize = new Size( 2 + CurrentWidth * ( TileSize + TileSpacing ), 2 + CurrentHeight * ( TileSize + TileSpacing ) );
 			pnlContent.Invalidate();
 		}
 
-		public void UpdateXML()
+		public void UpdateMapText()
 		{
 			StringBuilder sb = new StringBuilder();
 			int X = 0;
@@ -206,9 +206,9 @@ namespace MapEditor
 						break;
 				}
 			}
-			txtXML.Text = sb.ToString();
-			txtXML.SelectionStart = 0;
-			txtXML.SelectionLength = 0;
+			txtMapText.Text = sb.ToString();
+			txtMapText.SelectionStart = 0;
+			txtMapText.SelectionLength = 0;
 		}
 		
 		private void pnlContent_Paint(object sender, PaintEventArgs e)
@@ -266,34 +266,34 @@ namespace MapEditor
 			}
 		}
 
-		private void btnPasteXML_Click(object sender, System.EventArgs e)
+		private void btnImportData_Click(object sender, System.EventArgs e)
 		{
-			txtXML.Text = "";
-			txtXML.SelectAll();
-			txtXML.ReadOnly = false;
-			txtXML.Paste();
-			txtXML.ReadOnly = true;
-			ReadFromXML( txtXML.Text );
-			txtXML.Text = "";
+			txtMapText.Text = "";
+			txtMapText.SelectAll();
+			txtMapText.ReadOnly = false;
+			txtMapText.Paste();
+			txtMapText.ReadOnly = true;
+			ReadFromMapText( txtMapText.Text );
+			txtMapText.Text = "";
 		}
 
-		private void btnCopyXML_Click(object sender, System.EventArgs e)
+		private void btnExportData_Click(object sender, System.EventArgs e)
 		{
-			UpdateXML();
-			txtXML.SelectAll();
-			txtXML.Copy();
+			UpdateMapText();
+			txtMapText.SelectAll();
+			txtMapText.Copy();
 		}
 
-		private void ReadFromXML( string xmlData )
+		private void ReadFromMapText( string mapText )
 		{
 			MapGrid.Clear();
 			int i = 0;
 			int RowWidth = 0;
 			CurrentHeight = 0;
 			CurrentWidth = 1;
-			while( i < xmlData.Length )
+			while( i < mapText.Length )
 			{
-				char Char = xmlData[ i ];
+				char Char = mapText[ i ];
 				if ( Char == '\n' || Char == '\r' )
 				{
 					++i;
@@ -347,7 +347,7 @@ namespace MapEditor
 		private NumericUpDown numHeight;
 		private Label label1;
 		private NumericUpDown numWidth;
-		private TextBox txtXML;
+		private TextBox txtMapText;
 		private Button btnCreateMap;
 		private Button btnSaveInternal;
 		private ListBox lstMapTileTypes;
@@ -385,7 +385,7 @@ namespace MapEditor
 			this.numHeight = new System.Windows.Forms.NumericUpDown();
 			this.label1 = new System.Windows.Forms.Label();
 			this.numWidth = new System.Windows.Forms.NumericUpDown();
-			this.txtXML = new System.Windows.Forms.TextBox();
+			this.txtMapText = new System.Windows.Forms.TextBox();
 			this.pnlContent = new MapEditor.DrawPanel();
 			this.pnlControls.SuspendLayout();
 			( ( System.ComponentModel.ISupportInitialize )( this.numSizePerTile ) ).BeginInit();
@@ -413,7 +413,7 @@ namespace MapEditor
 			this.pnlControls.Controls.Add( this.numHeight );
 			this.pnlControls.Controls.Add( this.label1 );
 			this.pnlControls.Controls.Add( this.numWidth );
-			this.pnlControls.Controls.Add( this.txtXML );
+			this.pnlControls.Controls.Add( this.txtMapText );
 			this.pnlControls.Dock = System.Windows.Forms.DockStyle.Left;
 			this.pnlControls.Location = new System.Drawing.Point( 0, 0 );
 			this.pnlControls.Name = "pnlControls";
@@ -513,7 +513,7 @@ namespace MapEditor
 			this.btnImportData.TabIndex = 9;
 			this.btnImportData.Text = "Import Data";
 			this.btnImportData.UseVisualStyleBackColor = true;
-			this.btnImportData.Click += new System.EventHandler( this.btnPasteXML_Click );
+			this.btnImportData.Click += new System.EventHandler( this.btnImportData_Click );
 			// 
 			// btnExportData
 			// 
@@ -524,7 +524,7 @@ namespace MapEditor
 			this.btnExportData.TabIndex = 8;
 			this.btnExportData.Text = "Export Data";
 			this.btnExportData.UseVisualStyleBackColor = true;
-			this.btnExportData.Click += new System.EventHandler( this.btnCopyXML_Click );
+			this.btnExportData.Click += new System.EventHandler( this.btnExportData_Click );
 			// 
 			// lstMapTileTypes
 			// 
@@ -593,18 +593,18 @@ namespace MapEditor
 			this.numWidth.TabIndex = 1;
 			this.numWidth.Value = new decimal( new int[] { 75, 0, 0, 0} );
 			// 
-			// txtXML
+			// txtMapText
 			// 
-			this.txtXML.Font = new System.Drawing.Font( "Courier New", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ( ( byte )( 0 ) ) );
-			this.txtXML.Location = new System.Drawing.Point( 12, 79 );
-			this.txtXML.MaxLength = 400000;
-			this.txtXML.Multiline = true;
-			this.txtXML.Name = "txtXML";
-			this.txtXML.ReadOnly = true;
-			this.txtXML.ScrollBars = System.Windows.Forms.ScrollBars.Both;
-			this.txtXML.Size = new System.Drawing.Size( 226, 121 );
-			this.txtXML.TabIndex = 0;
-			this.txtXML.WordWrap = false;
+			this.txtMapText.Font = new System.Drawing.Font( "Courier New", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ( ( byte )( 0 ) ) );
+			this.txtMapText.Location = new System.Drawing.Point( 12, 79 );
+			this.txtMapText.MaxLength = 400000;
+			this.txtMapText.Multiline = true;
+			this.txtMapText.Name = "txtMapText";
+			this.txtMapText.ReadOnly = true;
+			this.txtMapText.ScrollBars = System.Windows.Forms.ScrollBars.Both;
+			this.txtMapText.Size = new System.Drawing.Size( 226, 121 );
+			this.txtMapText.TabIndex = 0;
+			this.txtMapText.WordWrap = false;
 			// 
 			// pnlContent
 			// 
@@ -906,13 +906,13 @@ namespace MapEditor
 					++Y;
 				}
 			}
-			InternalSavedXml = sb.ToString();
+			InternalSavedMapText = sb.ToString();
 		}
 
 		private void btnReloadInternal_Click(object sender, System.EventArgs e)
 		{
-			if ( InternalSavedXml != "" )
-				ReadFromXML( InternalSavedXml );
+			if ( InternalSavedMapText != "" )
+				ReadFromMapText( InternalSavedMapText );
 		}
 
 		public bool IsShiftKeydown
