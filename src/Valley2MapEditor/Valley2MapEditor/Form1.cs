@@ -223,12 +223,12 @@ namespace MapEditor
 			foreach( MapData Data in MapGrid )
 			{
 				g.FillRectangle( Data.DisplayColorBrush, 
-									1 + X * ( TileSize + 1 ) + pnlContent.AutoScrollPosition.X, 
-									1 + Y * ( TileSize + 1 ) + pnlContent.AutoScrollPosition.Y, 
+									1 + X * ( TileSize + TileSpacing ) + pnlContent.AutoScrollPosition.X, 
+									1 + Y * ( TileSize + TileSpacing ) + pnlContent.AutoScrollPosition.Y, 
 									TileSize, TileSize );
 				if ( Data.ShowChar && Data.CharString != " " )
 				{
-					g.DrawString( Data.CharString, paintFont, Data.TextColorBrush, 1 + X * ( TileSize + 1 ) - 3 + pnlContent.AutoScrollPosition.X, 1 + Y * ( TileSize + 1 ) - 2 + pnlContent.AutoScrollPosition.Y );
+					g.DrawString( Data.CharString, paintFont, Data.TextColorBrush, 1 + X * ( TileSize + TileSpacing ) - 3 + pnlContent.AutoScrollPosition.X, 1 + Y * ( TileSize + TileSpacing ) - 2 + pnlContent.AutoScrollPosition.Y );
 				}
 
 				++X;
@@ -651,8 +651,8 @@ namespace MapEditor
 				Y -= pnlContent.AutoScrollPosition.Y;
 				if ( X < 1 || Y < 1 )
 					return;
-				int PosX = ( X - 1 ) / ( 1 + TileSize );
-				int PosY = ( Y - 1 ) / ( 1 + TileSize );
+				int PosX = ( X - 1 ) / ( TileSize + TileSpacing );
+				int PosY = ( Y - 1 ) / ( TileSize + TileSpacing );
 				MapData Data = GetMapGridDataFromCoordinate( PosX, PosY );
 				if ( Data != null ) 
 					lstMapTileTypes.SelectedItem = Data;
@@ -757,8 +757,8 @@ namespace MapEditor
 			Y -= pnlContent.AutoScrollPosition.Y;
 			if ( X < 1 || Y < 1 )
 				return new Point( -1, -1 );
-			int PosX = ( X - 1 ) / ( 1 + TileSize );
-			int PosY = ( Y - 1 ) / ( 1 + TileSize );
+			int PosX = ( X - 1 ) / ( TileSize + TileSpacing );
+			int PosY = ( Y - 1 ) / ( TileSize + TileSpacing );
 			if ( LockedToX )
 				PosX = LockedPoint.X;
 			if ( LockedToY )
