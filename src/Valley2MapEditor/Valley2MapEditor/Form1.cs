@@ -894,7 +894,6 @@ namespace MapEditor
 		{
 			StringBuilder sb = new StringBuilder();
 			int X = 0;
-			int Y = 0;
 			foreach ( MapData Data in MapGrid )
 			{
 				sb.Append( Data.Char );
@@ -903,7 +902,6 @@ namespace MapEditor
 				{
 					sb.AppendLine();
 					X = 0;
-					++Y;
 				}
 			}
 			InternalSavedMapText = sb.ToString();
