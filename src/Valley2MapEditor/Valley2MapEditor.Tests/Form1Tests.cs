@@ -43,7 +43,7 @@ namespace MapEditor.Tests
 		// Raises a mouse event on the map at the middle of tile ( Col, Row ).
 		private void Mouse( string handler, MouseButtons button, int Col, int Row )
 		{
-			int Pitch = form.TileSize + 1;
+			int Pitch = form.TileSize + Form1.TileSpacing;
 			Raise( Find< Panel >( "pnlContent" ), handler, new MouseEventArgs( button, 1, 1 + Col * Pitch + form.TileSize / 2, 1 + Row * Pitch + form.TileSize / 2, 0 ) );
 		}
 
